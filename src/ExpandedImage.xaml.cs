@@ -148,8 +148,12 @@ namespace ImageViewerControl
             if (File.Exists(filePath + ".Ink"))
             {
                 FileStream fs = new FileStream(filePath + ".Ink", FileMode.Open);
-                // This replaces the canvas stroke collection with the loaded one.
+                // This replaces the canvas stroke collection with the loaded one, so the change
+                // handler and the command stack move over to it.
+                this.PictureInkCanvas.Strokes.StrokesChanged -= Strokes_StrokesChanged;
                 this.PictureInkCanvas.Strokes = new StrokeCollection(fs);
+                this.PictureInkCanvas.Strokes.StrokesChanged += Strokes_StrokesChanged;
+                _cmdStack = new CommandStack(this.PictureInkCanvas.Strokes);
                 fs.Close();
             }
         }
