@@ -10,7 +10,6 @@ using System.Windows.Shell;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation;
 using System.Windows.Ink;
-using RectangleLibrary;
 
 
 namespace ImageViewerControl
