@@ -116,8 +116,8 @@ namespace ImageViewerControl {
         }
 
         /// <summary>
-        /// Raised when the ZoomFolder storyboard ends; the board for this folder is shown only
-        /// after the zoom-out effect completes.
+        /// Raised when the ZoomInImage storyboard ends; the board for this folder is shown only
+        /// after the zoom-in effect completes.
         /// </summary>
         private void ZoomFinished(object sender, EventArgs e) {
             Window1 w = System.Windows.Window.GetWindow(this) as Window1;
