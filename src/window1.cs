@@ -282,8 +282,6 @@ namespace ImageViewerControl
         /// </summary>
         private void GetFolderListing()
         {
-            // Called from SetupPaths right after the user folder is recreated, so this reads from
-            // an empty folder.
             folderList = DataStore.GetFolderListing(UserFolderPath);
             // The add-folder tile is placed first so it stays ahead of every folder preview.
             FolderWrapPanel.Children.Add(new AddFolder());
@@ -384,18 +382,6 @@ namespace ImageViewerControl
             if (!Directory.Exists(UserFolderPath))
             {
                 Directory.CreateDirectory(UserFolderPath);
-            }
-            else
-            {
-                // An existing user folder is wiped and recreated on every start, so anything
-                // stored there from a previous run (including any .Ink files) is gone before
-                // GetFolderListing reads it. The one-second pause gives the delete time to finish
-                // before the folder is created again.
-                Directory.Delete(UserFolderPath, true);
-                System.Threading.Thread.Sleep(1000);
-                Directory.CreateDirectory(UserFolderPath);
-                
-
             }
             GetFolderListing();
         }
