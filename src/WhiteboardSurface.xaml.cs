@@ -151,10 +151,10 @@ namespace ImageViewerControl {
         public void RemoveImage(DraggableButton buttonToRemove) {
             LayoutRoot.Children.Remove(buttonToRemove);
             this.buttonList.Remove(buttonToRemove);
-            // Maps the drop point to a list slot of 110 pixels each: a Y of 250 plus 0 scroll
-            // rounds to slot 2.
+            // Maps the drop point to a list slot of 170 pixels each, the height of an ImagePreview:
+            // a Y of 510 plus 0 scroll rounds to slot 3.
             double actualYValue = Canvas.GetTop(DataStore.ParentWindow.Shadow) + PictureScrollOffset;
-            double panelHeight = 110;
+            double panelHeight = 170;
             int totalPictures = DataStore.ParentWindow.PictureListing.Items.Count;
             double listingPosition = Math.Round((actualYValue / panelHeight));
             // Outside the list's range the image is appended at the end instead.
