@@ -78,9 +78,9 @@ namespace ImageViewerControl {
             // Notes are read from an ImageViewerControl folder under the user's application data.
             string storageLocation = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\ImageViewerControl";
             InkPresenter iCanvas = new InkPresenter();
-            // The note file name uses only the image's base name, so images of the same name in
-            // different folders share one note file.
-            string fileName = FileFolderChecker.ReturnPathAsName(storageLocation) + Path.GetFileNameWithoutExtension(imagePath);
+            // The note file name joins the image's flattened folder path with its base name, as
+            // ExpandedImage saves it, so images of the same name in different folders keep apart.
+            string fileName = FileFolderChecker.ReturnPathAsName(Path.GetDirectoryName(imagePath)) + Path.GetFileNameWithoutExtension(imagePath);
             string locationOnSystem = storageLocation + "\\\\" + fileName + ".Ink";
             if (System.IO.File.Exists(locationOnSystem)) {
                 FileStream fs = new FileStream(locationOnSystem, FileMode.Open, FileAccess.Read);

@@ -275,6 +275,7 @@ namespace ImageViewerControl
         private void DisplayLargerImage()
         {
             Window parentWindow = Window.GetWindow(this);
+            parentWindow.SizeChanged -= new SizeChangedEventHandler(parentWindow_SizeChanged);
             parentWindow.SizeChanged += new SizeChangedEventHandler(parentWindow_SizeChanged);
             expandedImage.Width = parentWindow.ActualWidth;
             expandedImage.Height = parentWindow.ActualHeight;
@@ -296,8 +297,8 @@ namespace ImageViewerControl
 
         void parentWindow_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            expandedImage.Width = (sender as Window).Width;
-            expandedImage.Height = (sender as Window).Height;
+            expandedImage.Width = (sender as Window).ActualWidth;
+            expandedImage.Height = (sender as Window).ActualHeight;
         }
     }
 }

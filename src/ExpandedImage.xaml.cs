@@ -140,9 +140,9 @@ namespace ImageViewerControl
         // load ink file if there is any
         private void LoadInkCanvas(object sender, EventArgs e)
         {
-            // There is one ink file per folder and image base name, saved beside the images as
+            // There is one ink file per folder and image base name, saved in the user folder as
             // <name>.Ink.
-            fileName = FileFolderChecker.ReturnPathAsName(this.UserFolder) + System.IO.Path.GetFileNameWithoutExtension(this.ImageContent);
+            fileName = FileFolderChecker.ReturnPathAsName(System.IO.Path.GetDirectoryName(this.ImageContent)) + System.IO.Path.GetFileNameWithoutExtension(this.ImageContent);
             filePath = this.UserFolder + "\\\\" + fileName;
 
             if (File.Exists(filePath + ".Ink"))

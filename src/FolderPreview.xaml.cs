@@ -93,10 +93,14 @@ namespace ImageViewerControl {
         }
 
         /// <summary>
-        /// Runs on the UI thread; a null path makes the Uri constructor throw, so the tile only
-        /// becomes visible when an image path was found.
+        /// Runs on the UI thread; the null path of a folder with no image collapses the tile, so it
+        /// only becomes visible when an image path was found.
         /// </summary>
         private void DisplayImage(string imgPath) {
+            if (imgPath == null) {
+                this.Visibility = System.Windows.Visibility.Collapsed;
+                return;
+            }
             System.Windows.Media.Imaging.BitmapImage imagePrev = new System.Windows.Media.Imaging.BitmapImage();
             imagePrev.BeginInit();
             imagePrev.UriSource = new Uri(imgPath);

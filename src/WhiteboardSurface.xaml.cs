@@ -68,10 +68,10 @@ namespace ImageViewerControl {
                     for (int i = 0; i < 4; i++) {
                         string img = imageList[i];
                         // The first-four branch starts X at 200 to keep them clear of the left
-                        // edge; Random.Next throws when the parent's width or height is under 200,
-                        // since the bound would be negative.
-                        double xoffset = 200 + ranNum.Next((int)whiteboardSurface.ActualWidth - 200);
-                        double yoffset = ranNum.Next((int)whiteboardSurface.ActualHeight - 200);
+                        // edge; a parent under 200 wide or high gives a bound of 0, not a negative
+                        // one that Random.Next would throw on.
+                        double xoffset = 200 + ranNum.Next(Math.Max(0, (int)whiteboardSurface.ActualWidth - 200));
+                        double yoffset = ranNum.Next(Math.Max(0, (int)whiteboardSurface.ActualHeight - 200));
                         AddImage(img, new Point(xoffset, yoffset));
                     }
                     // Placed images are removed so the loop below sends only the rest to the side
@@ -79,8 +79,8 @@ namespace ImageViewerControl {
                     imageList.RemoveRange(0, 4);
                 } else {
                     foreach (string img in imageList) {
-                        double xoffset = ranNum.Next((int)whiteboardSurface.ActualWidth - 200);
-                        double yoffset = ranNum.Next((int)whiteboardSurface.ActualHeight - 200);
+                        double xoffset = ranNum.Next(Math.Max(0, (int)whiteboardSurface.ActualWidth - 200));
+                        double yoffset = ranNum.Next(Math.Max(0, (int)whiteboardSurface.ActualHeight - 200));
                         AddImage(img, new Point(xoffset, yoffset));
                     }
                     imageList.RemoveRange(0, imageList.Count);
