@@ -19,9 +19,9 @@ namespace ImageViewerControl
     /// </summary>
     public partial class ExpandedImage : UserControl
     {
-        DraggableButton d;
-        string f;
-        Grid g;
+        DraggableButton launcher;
+        string userFolder;
+        Grid expandedImageParentGrid;
         DrawingAttributes inkSurfaceAttributes;
         private CommandStack _cmdStack;
         private int _editingOperationCount;
@@ -64,8 +64,8 @@ namespace ImageViewerControl
 
         public DraggableButton Launcher
         {
-            get { return d; }
-            set { d = value; }
+            get { return launcher; }
+            set { launcher = value; }
         }
 
         public string ImageContent
@@ -76,14 +76,14 @@ namespace ImageViewerControl
 
         public string UserFolder
         {
-            get { return f; }
-            set { f = value; }
+            get { return userFolder; }
+            set { userFolder = value; }
         }
 
         public Grid ExpandedImageParentGrid
         {
-            get { return g; }
-            set { g = value; }
+            get { return expandedImageParentGrid; }
+            set { expandedImageParentGrid = value; }
         }
 
         private void ChangeStrokeSize(object sender, RoutedEventArgs e)
@@ -186,10 +186,10 @@ namespace ImageViewerControl
         {
             // get the new parent window size 
             // the Grid box that holds this expanded image
-            Grid p = this.Parent as Grid;
+            Grid parentGrid = this.Parent as Grid;
             // The control tracks the size of its parent, which must be a Grid.
-            this.Width = p.ActualWidth;
-            this.Height = p.ActualHeight;
+            this.Width = parentGrid.ActualWidth;
+            this.Height = parentGrid.ActualHeight;
         }
 
         private void SaveInkCanvas()
@@ -272,29 +272,29 @@ namespace ImageViewerControl
         static void OnExecutedCommands(object sender, ExecutedRoutedEventArgs e)
         {
             // The sender is the ExpandedImage the command binding belongs to.
-            var ExpandedImage = (ExpandedImage)sender;
+            var expandedImage = (ExpandedImage)sender;
             if (e.Command == ApplicationCommands.Undo)
             {
-                ExpandedImage.Undo(sender, e);
+                expandedImage.Undo(sender, e);
             }
             else if (e.Command == ApplicationCommands.Redo)
             {
-                ExpandedImage.Redo(sender, e);
+                expandedImage.Redo(sender, e);
             }
         }
 
         static void OnCanExecutedCommands(object sender, CanExecuteRoutedEventArgs e)
         {
-            var ExpandedImage = (ExpandedImage)sender;
+            var expandedImage = (ExpandedImage)sender;
             // Commands other than Undo and Redo default to executable.
             e.CanExecute = true;            
             if (e.Command == ApplicationCommands.Undo)
             {
-                e.CanExecute = ExpandedImage._cmdStack.CanUndo;
+                e.CanExecute = expandedImage._cmdStack.CanUndo;
             }
             else if (e.Command == ApplicationCommands.Redo)
             {
-                e.CanExecute = ExpandedImage._cmdStack.CanRedo;
+                e.CanExecute = expandedImage._cmdStack.CanRedo;
             }
         }
 

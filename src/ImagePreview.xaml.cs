@@ -12,19 +12,19 @@ namespace ImageViewerControl
 	/// </summary>
 	public partial class ImagePreview : UserControl
 	{
-        string i;
-        ImagePreview j;
+        string imagePath;
+        ImagePreview selectedImage;
 
         public string ImagePath
         {
-            get { return i; }
-            set { i = value; }
+            get { return imagePath; }
+            set { imagePath = value; }
         }
 
         public ImagePreview SelectedImage
         {
-            get { return j; }
-            set { j = value; }
+            get { return selectedImage; }
+            set { selectedImage = value; }
         }
 		
         bool dragging = false;
