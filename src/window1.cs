@@ -31,10 +31,10 @@ namespace ImageViewerControl
           private static extern bool IsIconic(IntPtr hWnd);
 
         private FolderPreview activeFolder;
-        private bool IsListBoxExpandedConcrete;
-        private ImagePreview SelectedButtonConcrete;
-        private string UserFolderPathConcrete;
-        private string StartingFolderPathConcrete;
+        private bool isListBoxExpanded;
+        private ImagePreview selectedButton;
+        private string userFolderPath;
+        private string startingFolderPath;
 
         private List<string> folderList = new List<string>();
         private Dictionary<string, FolderPreview> foldersAndPaths = new Dictionary<string, FolderPreview>();
@@ -105,8 +105,8 @@ namespace ImageViewerControl
         /// </summary>
         public bool IsListBoxExpanded
         {
-            get { return IsListBoxExpandedConcrete; }
-            set { IsListBoxExpandedConcrete = value; }
+            get { return isListBoxExpanded; }
+            set { isListBoxExpanded = value; }
         }
 
 
@@ -115,8 +115,8 @@ namespace ImageViewerControl
         /// </summary>
         public ImagePreview SelectedButton
         {
-            get { return SelectedButtonConcrete; }
-            set { SelectedButtonConcrete = value; }
+            get { return selectedButton; }
+            set { selectedButton = value; }
         }
 
 
@@ -125,16 +125,16 @@ namespace ImageViewerControl
         /// </summary>
         public string UserFolderPath
         {
-            get { return UserFolderPathConcrete; }
-            set { UserFolderPathConcrete = value; }
+            get { return userFolderPath; }
+            set { userFolderPath = value; }
         }
         /// <summary>
         /// Gets and sets the path of where folders should remain
         /// </summary>
         public string StartingFolderPath
         {
-            get { return StartingFolderPathConcrete; }
-            set { StartingFolderPathConcrete = value; }
+            get { return startingFolderPath; }
+            set { startingFolderPath = value; }
         }
 
 
@@ -433,8 +433,8 @@ namespace ImageViewerControl
         {
             // Only wired to the ScrollViewer in the list template, so the cast always succeeds
             // there.
-            var test = sender as ScrollViewer;
-            whiteBoard.PictureScrollOffset = test.VerticalOffset;
+            var scroller = sender as ScrollViewer;
+            whiteBoard.PictureScrollOffset = scroller.VerticalOffset;
         }
 
         /// <summary>
