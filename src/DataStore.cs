@@ -53,7 +53,7 @@ namespace ImageViewerControl {
         /// <param name="path">Path to the XML file containing the image info.</param>
         /// <returns>Dictionary containing the mapping for all saved images.</returns>
         public static Dictionary<string, Point> GetXMLData(string path) {
-            Dictionary<string, Point> sSetup = new Dictionary<string, Point>();
+            Dictionary<string, Point> imagePositions = new Dictionary<string, Point>();
             XmlDocument doc = new XmlDocument();
             // No resolver, so loading never fetches external DTDs or entities.
             doc.XmlResolver = null;
@@ -68,16 +68,14 @@ namespace ImageViewerControl {
                     xPos = elem.Attributes["X"].InnerText;
                     yPos = elem.Attributes["Y"].InnerText;
                 }
-                sSetup.Add(imageLocation, new Point(Convert.ToDouble(xPos), Convert.ToDouble(yPos)));
+                imagePositions.Add(imageLocation, new Point(Convert.ToDouble(xPos), Convert.ToDouble(yPos)));
             }
-            return sSetup;
+            return imagePositions;
         }
 
-        public static StrokeCollection GetInkDisplay(string path) {
-            string imagePath = path;
+        public static StrokeCollection GetInkDisplay(string imagePath) {
             // Notes are read from an ImageViewerControl folder under the user's application data.
             string storageLocation = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\ImageViewerControl";
-            InkPresenter iCanvas = new InkPresenter();
             // The note file name joins the image's flattened folder path with its base name, as
             // ExpandedImage saves it, so images of the same name in different folders keep apart.
             string fileName = FileFolderChecker.ReturnPathAsName(Path.GetDirectoryName(imagePath)) + Path.GetFileNameWithoutExtension(imagePath);
@@ -85,12 +83,10 @@ namespace ImageViewerControl {
             if (System.IO.File.Exists(locationOnSystem)) {
                 FileStream fs = new FileStream(locationOnSystem, FileMode.Open, FileAccess.Read);
                 //load data into the stroke collection
-                StrokeCollection si = new StrokeCollection(fs);
-                //draw the strokes on the ink presenter
-                iCanvas.Strokes = si;
+                StrokeCollection strokes = new StrokeCollection(fs);
 
                 fs.Close();
-                return si;
+                return strokes;
             } else {
                 return null;
             }
@@ -125,9 +121,9 @@ namespace ImageViewerControl {
             XmlDocument doc = new XmlDocument();
             XmlElement elem = doc.CreateElement("ImageViewerControl");
             foreach (string folder in folderList) {
-                XmlElement images = doc.CreateElement("Folder");
-                images.InnerText = folder;
-                elem.AppendChild(images);
+                XmlElement folderElem = doc.CreateElement("Folder");
+                folderElem.InnerText = folder;
+                elem.AppendChild(folderElem);
             }
             doc.AppendChild(elem);
             doc.Save(path);
