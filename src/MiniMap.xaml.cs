@@ -53,8 +53,8 @@ namespace ImageViewerControl
                 UpdateScrollViewer();
                 // Stores the raw pointer-derived position, even when a bounds check above kept the
                 // dragger where it was.
-                this.xPosition = e.GetPosition(MiniMapRectangle).X - offsetX; ;
-                this.yPosition = e.GetPosition(MiniMapRectangle).Y - offsetY; ;
+                this.xPosition = e.GetPosition(MiniMapRectangle).X - offsetX;
+                this.yPosition = e.GetPosition(MiniMapRectangle).Y - offsetY;
             }
             
         }

@@ -60,7 +60,7 @@ namespace ImageViewerControl {
             }
             List<string> imageList = FileFolderChecker.GetImageFiles(path);
 
-            Grid whiteboardSurface = this.Parent as Grid;
+            Grid parentGrid = this.Parent as Grid;
             // With no saved layout, up to four images are scattered at random on the board and the
             // rest go to the side list.
             if (imageInfo.Count == 0) {
@@ -70,8 +70,8 @@ namespace ImageViewerControl {
                         // The first-four branch starts X at 200 to keep them clear of the left
                         // edge; a parent under 200 wide or high gives a bound of 0, not a negative
                         // one that Random.Next would throw on.
-                        double xoffset = 200 + ranNum.Next(Math.Max(0, (int)whiteboardSurface.ActualWidth - 200));
-                        double yoffset = ranNum.Next(Math.Max(0, (int)whiteboardSurface.ActualHeight - 200));
+                        double xoffset = 200 + ranNum.Next(Math.Max(0, (int)parentGrid.ActualWidth - 200));
+                        double yoffset = ranNum.Next(Math.Max(0, (int)parentGrid.ActualHeight - 200));
                         AddImage(img, new Point(xoffset, yoffset));
                     }
                     // Placed images are removed so the loop below sends only the rest to the side
@@ -79,8 +79,8 @@ namespace ImageViewerControl {
                     imageList.RemoveRange(0, 4);
                 } else {
                     foreach (string img in imageList) {
-                        double xoffset = ranNum.Next(Math.Max(0, (int)whiteboardSurface.ActualWidth - 200));
-                        double yoffset = ranNum.Next(Math.Max(0, (int)whiteboardSurface.ActualHeight - 200));
+                        double xoffset = ranNum.Next(Math.Max(0, (int)parentGrid.ActualWidth - 200));
+                        double yoffset = ranNum.Next(Math.Max(0, (int)parentGrid.ActualHeight - 200));
                         AddImage(img, new Point(xoffset, yoffset));
                     }
                     imageList.RemoveRange(0, imageList.Count);
@@ -159,7 +159,7 @@ namespace ImageViewerControl {
             double listingPosition = Math.Round((actualYValue / panelHeight));
             // Outside the list's range the image is appended at the end instead.
             if (listingPosition < totalPictures && listingPosition >= 0) {
-                AddImageToListAtIndex(buttonToRemove.ImagePath, new Point(0, 0), int.Parse(listingPosition.ToString()));
+                AddImageToListAtIndex(buttonToRemove.ImagePath, new Point(0, 0), (int)listingPosition);
             } else {
                 AddImageToList(buttonToRemove.ImagePath, new Point(0, 0));
             }
